@@ -80,7 +80,7 @@ namespace ThermoPuzzle
             yield return new WaitForSeconds(3);
             RemoveLevel();
             yield return new WaitForSeconds(3);
-            // No bound check here, so finishing the last level makes Levels indexing throw.
+            if (CurrentLevel + 1 >= Levels.Count) yield break;
             CurrentLevel++;
             LoadLevel();
         }
