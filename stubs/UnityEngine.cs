@@ -250,7 +250,6 @@ namespace UnityEngine
         public static void Begin()
         {
             Objects.ToList().ForEach(Kill);
-            Objects = new List<GameObject>();
             Destroying.Clear();
             _routines = new();
             _loading = true;
