@@ -111,7 +111,7 @@ namespace ThermoPuzzle
             for (int i = 0; i < Contacts.Count; i++)
             {
                 // Picks the other side of the contact whichever slot this volume is in.
-                TransferHeat(Contacts[i].Volumes[0] == this ? Contacts[i].Volumes[1] : Contacts[i].Volumes[0], Contacts[i].Area, Time.deltaTime, TransferDirection.Bi);
+                TransferHeat(Contacts[i].Volumes[0] == this ? Contacts[i].Volumes[1] : Contacts[i].Volumes[0], Contacts[i].Area, Time.deltaTime, TransferDirection.Back);
             }
 
             foreach (var effect in Effects)

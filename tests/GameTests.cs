@@ -62,7 +62,7 @@ public class GameTests
         var game = Start(20, 30, 25);
         var water = game.Waters[0];
         Assert.InRange(water.Temperature, 29, 29.99f);
-        game.Play(4);
+        game.Play(8);
         var final = water.Temperature;
         game.Play(1);
         Assert.Equal(final, water.Temperature);
