@@ -7,12 +7,12 @@ namespace ThermoPuzzle
     {
         [SerializeField] [Required] private Volume _volume;
         float _startTemperature;
-        float _startVolume;
+        float _startAmount;
         [SerializeField] private float _vanishTemperature;
         void Start()
         {
             _startTemperature = _volume.Temperature; 
-            _startVolume = _volume.Amount;
+            _startAmount = _volume.Amount;
         }
         void Update()
         {
@@ -21,7 +21,7 @@ namespace ThermoPuzzle
             var current = _vanishTemperature - _volume.Temperature;
             // Scales linearly from the starting amount at the starting temperature to zero at the
             // vanish temperature; equal start and vanish temperatures divide by zero.
-            _volume.Amount = _startVolume * current / total;
+            _volume.Amount = _startAmount * current / total;
             // Removes the volume once nearly gone, so other scripts never see it at zero amount.
             if (_volume.Amount < 0.001f)
             {
