@@ -25,9 +25,9 @@ namespace ThermoPuzzle
             foreach (var volume in _volumes)
             {
                 // Distance is measured on the ground plane, ignoring height.
-                var x = new Vector2(volume.transform.position.x, volume.transform.position.z) -
-                        new Vector2(this.transform.position.x, this.transform.position.z);
-                var dist = x.magnitude;
+                var offset = new Vector2(volume.transform.position.x, volume.transform.position.z) -
+                             new Vector2(this.transform.position.x, this.transform.position.z);
+                var dist = offset.magnitude;
                 if (dist < Distance)
                 {
                     // Called every frame while in range; ApplyHeat scales by frame time itself.
